@@ -72,7 +72,7 @@ internal sealed class World : IDisposable
     }
 
     /// <summary>An ObjectDB made the way the game makes it: its data is in place before Awake runs.</summary>
-    public ObjectDB CreateObjectDB()
+    public ObjectDB CreateObjectDB(bool awake = true)
     {
         GameObject gameObject = new GameObject("_GameMain");
         gameObject.SetActive(false);
@@ -86,7 +86,7 @@ internal sealed class World : IDisposable
             new Piece.Requirement { m_resItem = db.GetItemPrefab("Stone").GetComponent<ItemDrop>(), m_amount = 2 },
         };
         db.m_recipes.Add(recipe);
-        gameObject.SetActive(true);
+        gameObject.SetActive(awake);
         return db;
     }
 

@@ -33,6 +33,7 @@ public class Localization
         ["msg_privatezone"] = "This area is protected",
         ["msg_missingstation"] = "Requires a crafting station",
         ["piece_workbench"] = "Workbench",
+        ["piece_stonecutter"] = "Stonecutter",
         ["piece_woodwall"] = "Wood wall",
         ["piece_stonewall"] = "Stone wall",
         ["item_hammer"] = "Hammer",
