@@ -32,7 +32,7 @@ public class HammerUpgradesTests
     [Fact]
     public void RequirementsSkipBadEntriesMatchWithoutCaseAndSettingChangesNeverStack()
     {
-        using World world = new World("[Upgrades]\nUpgradeRequirements = Wood:x,Stone:0,Flint:-1,Flint,:4,wood:2,WOOD:4,Resin:5\n");
+        using World world = new World("[Upgrades]\nUpgradeRequirements = Wood:x,Stone:0,Stone:1:2,Flint:-1,Flint,wood:2,WOOD:4,Resin:5\n");
         ObjectDB db = world.CreateObjectDB();
 
         Assert.Equal("Wood:3+4,Stone:2+0", Resources(db));
