@@ -37,7 +37,6 @@ public class Localization
         ["piece_woodwall"] = "Wood wall",
         ["piece_stonewall"] = "Stone wall",
         ["item_hammer"] = "Hammer",
-        ["item_wood"] = "Wood",
     };
 
     /// <summary>Replaces each $token by its English text, then $1, $2, ... by the localized words.</summary>
