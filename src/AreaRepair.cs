@@ -53,11 +53,7 @@ internal static class AreaRepair
         Piece.GetAllPiecesInRadius(center, radius, piecesBuffer);
         // Repair the closest pieces first, so a per-piece cost limit is spent on the nearest ones.
         piecesBuffer.Sort((a, b) =>
-        {
-            Vector3 da = a.transform.position - center;
-            float daSqr = da.sqrMagnitude;
-            return daSqr.CompareTo((b.transform.position - center).sqrMagnitude);
-        });
+            (a.transform.position - center).sqrMagnitude.CompareTo((b.transform.position - center).sqrMagnitude));
 
         bool perPiece = HammerRepairRadiusPlugin.Costs.Value == CostMode.PerPiece;
         // Read once per swing, so every piece in PerPiece mode costs the same stamina.
