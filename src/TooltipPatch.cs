@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using HarmonyLib;
 
 namespace HammerRepairRadius;
@@ -30,8 +29,6 @@ internal static class TooltipPatch
 
         // qualityLevel is the quality being displayed, so this also previews the radius the next
         // upgrade level will give once the workbench screen is open.
-        StringBuilder sb = new StringBuilder(__result);
-        sb.Append($"\nRepair radius: <color=orange>{HammerRepairRadiusPlugin.GetRadius(qualityLevel):0.#} m</color>");
-        __result = sb.ToString();
+        __result += $"\nRepair radius: <color=orange>{HammerRepairRadiusPlugin.GetRadius(qualityLevel):0.#} m</color>";
     }
 }
